@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Builds the session channel to one service of the application server: valueA is the
+    /// server's base address (net.tcp://host:port/), valueB the service's name under it.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(),
+                new EndpointAddress(valueA.TrimEnd('/') + "/" + valueB));
+            KnownTypesBehavior.Apply(factory.Endpoint.Contract);
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+
+    /// <summary>
+    /// Hands each operation's ServiceKnownType types to its serializer. Mono's formatter drops
+    /// them for synchronous operations, so an object[] sent as object would not serialize.
+    /// </summary>
+    public class KnownTypesBehavior : DataContractSerializerOperationBehavior
+    {
+        private readonly OperationDescription operation;
+
+        private KnownTypesBehavior(OperationDescription operation) : base(operation)
+        {
+            this.operation = operation;
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+        {
+            return base.CreateSerializer(type, name, ns, operation.KnownTypes);
+        }
+
+        /// <summary>Puts the behaviour on every operation of a client's or a host's contract.</summary>
+        public static void Apply(ContractDescription contract)
+        {
+            foreach (OperationDescription operation in contract.Operations)
+            {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesBehavior(operation));
+            }
+        }
+    }
+}
