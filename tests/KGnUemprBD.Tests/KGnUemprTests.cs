@@ -34,7 +34,7 @@ namespace KGnUemprBD.Tests
             host.Close();
         }
 
-        private string Console(Action action)
+        private string CaptureConsole(Action action)
         {
             TextWriter old = System.Console.Out;
             StringWriter text = new StringWriter();
@@ -118,8 +118,8 @@ namespace KGnUemprBD.Tests
         [Fact]
         public void ActualizarSalidas_AndAsignaEmpresa_ReachTheServer()
         {
-            Assert.Contains("PRG01", Console(() => client.ActualizarSalidas("PRG01")));
-            Assert.Contains("E07", Console(() => client.AsignaEmpresa(new object[] { "E07" })));
+            Assert.Contains("PRG01", CaptureConsole(() => client.ActualizarSalidas("PRG01")));
+            Assert.Contains("E07", CaptureConsole(() => client.AsignaEmpresa(new object[] { "E07" })));
         }
 
         [Fact]
