@@ -8,6 +8,7 @@ namespace KGnUemprBD
     /// COM-visible adapter that forwards every call to the session-based service channel in com.
     /// Communication and timeout failures on some methods rebuild the channel and log in again
     /// before one retry; others turn them into a COMException with the inactivity text in Message.
+    /// AS_ApplyUpdates and EjecutarSQL rebuild the channel and log in again but send nothing twice.
     /// </summary>
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.AutoDual)]
@@ -28,8 +29,9 @@ namespace KGnUemprBD
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
 
         /// <summary>
-        /// On a communication or timeout error this reconnects, logs in again and retries once. A
-        /// failure in the retry is not caught and reaches the caller as it stands.
+        /// On a communication or timeout error this reconnects and logs in again, but does not
+        /// resend: the first call may have reached the server, so the caller gets a COMException
+        /// with the inactivity text.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -45,17 +47,15 @@ namespace KGnUemprBD
             {
                 throw new System.Runtime.InteropServices.COMException(fEx.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException cEx)
             {
-                // The retry reuses the same Delta and OwnerData. If the first call reached the
-                // server before the error, the updates can be applied twice.
                 InicializaServer();
-                if ((result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData)) == null) { return DBNull.Value; } return result;
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException tEx)
             {
                 InicializaServer();
-                if ((result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData)) == null) { return DBNull.Value; } return result;
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -71,13 +71,17 @@ namespace KGnUemprBD
         /// </summary>
         private string g_valueA, g_valueB;
         /// <summary>
-        /// Creates a new channel each time it is called. The earlier channel is replaced without
-        /// being closed.
+        /// Creates a new channel each time it is called. The earlier channel is aborted, as it is
+        /// usually faulted or broken when a reconnect replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
 
             KactusDiscovery.ServiceWrapper<IKGnUemprWCF> remote = new KactusDiscovery.ServiceWrapper<IKGnUemprWCF>(valueA, valueB);
             com = remote.Channel;
@@ -529,21 +533,16 @@ namespace KGnUemprBD
             {
                 throw new System.Runtime.InteropServices.COMException(fEx.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException cEx)
             {
+                // Not sent again: the statement may have run before the error.
                 InicializaServer();
-                object[] arrPrms = (object[])pDataIN;
-                resultado = com.EjecutarSQL(arrPrms, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return resultado;
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException tEx)
             {
                 InicializaServer();
-                object[] arrPrms = (object[])pDataIN;
-                resultado = com.EjecutarSQL(arrPrms, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return resultado;
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

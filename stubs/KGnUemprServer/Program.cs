@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading;
 using KGnUemprBD.ServiceReference;
 
@@ -31,11 +32,12 @@ namespace KGnUemprServer
             }
         }
 
-        public static ServiceHost Host(string baseAddress)
+        public static ServiceHost Host(string baseAddress, params IEndpointBehavior[] behaviors)
         {
             ServiceHost host = new ServiceHost(typeof(KGnUemprService), new Uri(baseAddress));
-            KactusDiscovery.KnownTypesBehavior.Apply(
-                host.AddServiceEndpoint(typeof(IKGnUemprWCF), new NetTcpBinding(), "KGnUemprWCF").Contract);
+            ServiceEndpoint endpoint = host.AddServiceEndpoint(typeof(IKGnUemprWCF), new NetTcpBinding(), "KGnUemprWCF");
+            KactusDiscovery.KnownTypesBehavior.Apply(endpoint.Contract);
+            foreach (IEndpointBehavior behavior in behaviors) { endpoint.Behaviors.Add(behavior); }
             host.Open();
             return host;
         }

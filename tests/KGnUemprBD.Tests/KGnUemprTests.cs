@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using KGnUemprServer;
 using Xunit;
 
@@ -165,10 +168,39 @@ namespace KGnUemprBD.Tests
             noLogin.Dispose();
         }
 
-        private void Restart()
+        private void Restart(params IEndpointBehavior[] behaviors)
         {
             host.Close();
-            host = KGnUemprService.Host(Address);
+            host = KGnUemprService.Host(Address, behaviors);
+        }
+
+        /// <summary>
+        /// Lets the server run AS_ApplyUpdates and EjecutarSQL, then drops the connection instead
+        /// of replying, as when the reply of a committed update is lost.
+        /// </summary>
+        private class DropReply : IEndpointBehavior, IDispatchMessageInspector
+        {
+            public int Calls;
+
+            public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext) { return null; }
+
+            public void BeforeSendReply(ref Message reply, object correlationState)
+            {
+                if (reply.Headers.Action.EndsWith("AS_ApplyUpdatesResponse") || reply.Headers.Action.EndsWith("EjecutarSQLResponse"))
+                {
+                    Calls++;
+                    OperationContext.Current.Channel.Abort();
+                }
+            }
+
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher dispatcher)
+            {
+                dispatcher.DispatchRuntime.MessageInspectors.Add(this);
+            }
+
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection parameters) { }
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime runtime) { }
+            public void Validate(ServiceEndpoint endpoint) { }
         }
 
         [Fact]
@@ -185,6 +217,19 @@ namespace KGnUemprBD.Tests
         {
             Restart();
             Assert.Contains("inactividad", Assert.Throws<COMException>(() => client.Generic(new object[] { 1 }, out dataOut)).Message);
+        }
+
+        [Fact]
+        public void Reconnect_UpdatesWhoseReplyIsLostAreNotSentAgain()
+        {
+            DropReply drop = new DropReply();
+            Restart(drop);
+            client.Set_Appserver(Address, "KGnUemprWCF");
+            client.ProgramLogin(new object[] { "ana" }, out dataOut, out error);
+            Assert.Contains("inactividad", Assert.Throws<COMException>(() => client.AS_ApplyUpdates("dspEmp", new object[] { "C01" }, 0, out count, ref owner)).Message);
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "INSERT" }, out dataOut, out error));
+            Assert.Equal(2, drop.Calls);
+            Assert.Equal(0, client.Generic(new object[] { 1 }, out dataOut));
         }
 
         [Fact]
