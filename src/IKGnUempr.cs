@@ -18,7 +18,7 @@ namespace KGnUemprBD
         /// The two values go unchanged to the ServiceWrapper constructor and are kept for
         /// reconnects.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string baseAddress, string serviceName);
 
         /// <summary>
         /// Returns 1 on login failure. InicializaServer treats that value as fatal.

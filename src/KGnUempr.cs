@@ -69,21 +69,21 @@ namespace KGnUemprBD
         /// Kept so that InicializaServer can rebuild the channel with the same two values after a
         /// failure.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_baseAddress, g_serviceName;
         /// <summary>
         /// Creates a new channel each time it is called. The earlier channel is aborted, as it is
         /// usually faulted or broken when a reconnect replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string baseAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_baseAddress = baseAddress;
+            g_serviceName = serviceName;
             if (com != null)
             {
                 ((System.ServiceModel.IClientChannel)com).Abort();
             }
 
-            KactusDiscovery.ServiceWrapper<IKGnUemprWCF> remote = new KactusDiscovery.ServiceWrapper<IKGnUemprWCF>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<IKGnUemprWCF> remote = new KactusDiscovery.ServiceWrapper<IKGnUemprWCF>(baseAddress, serviceName);
             com = remote.Channel;
         }
 
@@ -101,7 +101,7 @@ namespace KGnUemprBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_baseAddress, g_serviceName);
             int iResultado = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             // A login result of 1 is treated as failure here and aborts the retry with the
             // server's error text. ProgramLogin returns 0 when the reconnect itself hits a

@@ -7,15 +7,15 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to one service of the application server: valueA is the
-    /// server's base address (net.tcp://host:port/), valueB the service's name under it.
+    /// Builds the session channel to the service serviceName under the application server's
+    /// baseAddress (net.tcp://host:port/).
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string baseAddress, string serviceName)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(),
-                new EndpointAddress(valueA.TrimEnd('/') + "/" + valueB));
+                new EndpointAddress(baseAddress.TrimEnd('/') + "/" + serviceName));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
