@@ -7,7 +7,7 @@ namespace KGnUemprBD
     /// <summary>
     /// COM-visible adapter that forwards every call to the session-based service channel in com.
     /// Communication and timeout failures on some methods rebuild the channel and log in again
-    /// before one retry; others turn them into a COMException with the inactivity text in Message.
+    /// before one retry; others turn them into a COMException with InactivityMessage.
     /// AS_ApplyUpdates and EjecutarSQL rebuild the channel and log in again but send nothing twice.
     /// </summary>
     [ComVisible(true)]
@@ -26,7 +26,7 @@ namespace KGnUemprBD
         /// Shown text for timeout and communication failures on methods that do not retry, appended
         /// after the exception type name.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
 
         /// <summary>
         /// On a communication or timeout error this reconnects and logs in again, but does not
@@ -50,12 +50,12 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException cEx)
             {
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -195,7 +195,7 @@ namespace KGnUemprBD
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -222,7 +222,7 @@ namespace KGnUemprBD
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -247,7 +247,7 @@ namespace KGnUemprBD
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace KGnUemprBD
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -296,7 +296,7 @@ namespace KGnUemprBD
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -374,11 +374,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -398,11 +398,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -422,11 +422,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -451,11 +451,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -478,11 +478,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -505,11 +505,11 @@ namespace KGnUemprBD
             }
             catch (System.ServiceModel.CommunicationException cEx)
             {
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -537,12 +537,12 @@ namespace KGnUemprBD
             {
                 // Not sent again: the statement may have run before the error.
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(cEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException tEx)
             {
                 InicializaServer();
-                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(tEx.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception ex)
             {
