@@ -5,7 +5,7 @@ using KGnUemprBD.ServiceReference;
 namespace KGnUemprBD
 {
     /// <summary>
-    /// COM-visible adapter that forwards every call to the session-based service channel in com.
+    /// COM-visible adapter that forwards every call to the session-based channel in service.
     /// Communication and timeout failures on some methods rebuild the channel and log in again
     /// before one retry; others turn them into a COMException with InactivityMessage.
     /// AS_ApplyUpdates and EjecutarSQL rebuild the channel and log in again but send nothing twice.
@@ -20,7 +20,7 @@ namespace KGnUemprBD
         /// Null until Set_Appserver runs, so every call made before it fails and ends up as a
         /// COMException from the general handler.
         /// </summary>
-        private IKGnUemprWCF com;
+        private IKGnUemprWCF service;
 
         /// <summary>
         /// Shown text for timeout and communication failures on methods that do not retry, appended
@@ -40,7 +40,7 @@ namespace KGnUemprBD
             {
                 // A null result is returned to COM as DBNull, so the client gets a Variant Null
                 // rather than an empty reference.
-                if ((result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData)) == null) { return DBNull.Value; } return result;
+                if ((result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData)) == null) { return DBNull.Value; } return result;
 
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -78,13 +78,13 @@ namespace KGnUemprBD
         {
             g_baseAddress = baseAddress;
             g_serviceName = serviceName;
-            if (com != null)
+            if (service != null)
             {
-                ((System.ServiceModel.IClientChannel)com).Abort();
+                ((System.ServiceModel.IClientChannel)service).Abort();
             }
 
             KactusDiscovery.ServiceWrapper<IKGnUemprWCF> remote = new KactusDiscovery.ServiceWrapper<IKGnUemprWCF>(baseAddress, serviceName);
-            com = remote.Channel;
+            service = remote.Channel;
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace KGnUemprBD
             try
             {
 
-                resultado =com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
+                resultado =service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
                 // Params is cleared after every successful call. Values the service writes back
                 // into parameters are not returned to the caller.
                 Params = "";
@@ -149,14 +149,14 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
+                resultado = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
                 Params = "";
                 return resultado;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
+                resultado = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
                 Params = "";
                 return resultado;
             }
@@ -181,7 +181,7 @@ namespace KGnUemprBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, parameter);
+                return service.AS_DataRequest(ProviderName, parameter);
 
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -191,7 +191,7 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, parameter);
+                return service.AS_DataRequest(ProviderName, parameter);
             }
             catch (System.TimeoutException tEx)
             {
@@ -208,7 +208,7 @@ namespace KGnUemprBD
 
             try
             {
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
 
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -218,7 +218,7 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (System.TimeoutException tEx)
             {
@@ -234,7 +234,7 @@ namespace KGnUemprBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fEx)
             {
@@ -243,7 +243,7 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException tEx)
             {
@@ -259,7 +259,7 @@ namespace KGnUemprBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fEx)
             {
@@ -268,7 +268,7 @@ namespace KGnUemprBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException tEx)
             {
@@ -284,7 +284,7 @@ namespace KGnUemprBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                service.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fEx)
             {
@@ -317,7 +317,7 @@ namespace KGnUemprBD
                 // object[].
                 object[] arrPrms = (object[])p_data_in;
                 object[] pDataOUT;
-                int resultado = com.ProgramLogin(arrPrms, out pDataOUT, out p_txtError);
+                int resultado = service.ProgramLogin(arrPrms, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
 
 
@@ -364,7 +364,7 @@ namespace KGnUemprBD
             try
             {
                 object[] pDataOut;
-                int resultado = com.Generic(arrPrms, out pDataOut);
+                int resultado = service.Generic(arrPrms, out pDataOut);
                 pDataOUT = pDataOut;
                 return resultado;
             }
@@ -390,7 +390,7 @@ namespace KGnUemprBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return service.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException fEx)
             {
@@ -414,7 +414,7 @@ namespace KGnUemprBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                service.ActualizarSalidas(pStCodProg);
             }
             catch (System.ServiceModel.FaultException fEx)
             {
@@ -442,7 +442,7 @@ namespace KGnUemprBD
                 object[] arrPrms = (object[])pArrPrograma;
 
                 object[] pDataOut;
-                com.BuscarPathProgramaArreglo(arrPrms, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
+                service.BuscarPathProgramaArreglo(arrPrms, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
                 pDataOUT = pDataOut;
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -469,7 +469,7 @@ namespace KGnUemprBD
             try
             {
                 object[] arrPrms = (object[])pDataIN;
-                int resultado = com.GenerarRMT(arrPrms);
+                int resultado = service.GenerarRMT(arrPrms);
                 return resultado;
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -496,7 +496,7 @@ namespace KGnUemprBD
             try
             {
                 object[] arrPrms = (object[])pDataIN;
-                com.AsignaEmpresa(arrPrms);
+                service.AsignaEmpresa(arrPrms);
 
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -525,7 +525,7 @@ namespace KGnUemprBD
             try
             {
                 object[] arrPrms = (object[])pDataIN;
-                resultado = com.EjecutarSQL(arrPrms, out pDataOut, out pStError);
+                resultado = service.EjecutarSQL(arrPrms, out pDataOut, out pStError);
                 pDataOUT = pDataOut;
                 return resultado;
             }
@@ -560,9 +560,9 @@ namespace KGnUemprBD
 
         public void Dispose()
         {
-            if (com != null)
+            if (service != null)
             {
-                System.ServiceModel.IClientChannel channel = (System.ServiceModel.IClientChannel)com;
+                System.ServiceModel.IClientChannel channel = (System.ServiceModel.IClientChannel)service;
                 // Close on a faulted channel throws, so a faulted channel is aborted instead.
                 if (channel.State == System.ServiceModel.CommunicationState.Faulted)
                 {
