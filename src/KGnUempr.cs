@@ -35,12 +35,11 @@ namespace KGnUemprBD
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object result;
             try
             {
                 // A null result is returned to COM as DBNull, so the client gets a Variant Null
                 // rather than an empty reference.
-                if ((result = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData)) == null) { return DBNull.Value; } return result;
+                return service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
 
             }
             catch (System.ServiceModel.FaultException fEx)
@@ -115,16 +114,16 @@ namespace KGnUemprBD
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
             // The service receives an empty string instead of null for CommandText.
-            if ((CommandText == null)) { CommandText = ""; }
+            if (CommandText == null) { CommandText = ""; }
             // A COM Null becomes the one-element array [""] after wrapping below.
-            if ((Params is DBNull)) { Params = ""; }
+            if (Params is DBNull) { Params = ""; }
 
             object[] parameters;
             // The DBNull check is always true once the type test passes, because DBNull was
             // already replaced above. A scalar such as 5 is sent as [5].
             if (Params is object[] && !(Params is DBNull))
             {
-                parameters = ((object[])(Params));
+                parameters = (object[])Params;
             }
             else
             {
@@ -136,7 +135,7 @@ namespace KGnUemprBD
             try
             {
 
-                resultado =service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
+                resultado = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parameters, ref OwnerData);
                 // Params is cleared after every successful call. Values the service writes back
                 // into parameters are not returned to the caller.
                 Params = "";
@@ -173,7 +172,7 @@ namespace KGnUemprBD
             object[] parameter;
             // Anything that is not DBNull must be an object[]. Any other type throws
             // InvalidCastException before the try block, so it does not become a COMException.
-            if ((!(Data is DBNull))) { parameter = ((object[])(Data)); }
+            if (!(Data is DBNull)) { parameter = (object[])Data; }
             else
             {
                 parameter = new object[1];
@@ -469,8 +468,7 @@ namespace KGnUemprBD
             try
             {
                 object[] arrPrms = (object[])pDataIN;
-                int resultado = service.GenerarRMT(arrPrms);
-                return resultado;
+                return service.GenerarRMT(arrPrms);
             }
             catch (System.ServiceModel.FaultException fEx)
             {

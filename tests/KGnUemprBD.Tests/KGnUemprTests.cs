@@ -39,10 +39,10 @@ namespace KGnUemprBD.Tests
 
         private string CaptureConsole(Action action)
         {
-            TextWriter old = System.Console.Out;
+            TextWriter old = Console.Out;
             StringWriter text = new StringWriter();
-            System.Console.SetOut(text);
-            try { action(); } finally { System.Console.SetOut(old); }
+            Console.SetOut(text);
+            try { action(); } finally { Console.SetOut(old); }
             return text.ToString();
         }
 
